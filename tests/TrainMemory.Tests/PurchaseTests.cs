@@ -1,0 +1,106 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Android.BillingClient.Api;
+using Android.Gms.Ads;
+using TrainMemory.Core.Models;
+using TrainMemory.Core.Services.Billing;
+using TrainMemory.Core.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace TrainMemory.Tests
+{
+    public class PurchaseTests : DeviceTest
+    {
+        [Fact]
+        public void RewardedAdsAddTwentyFiveScores()
+        {
+            Launch();
+            Tap("ShowAdsImage");
+            Assert.Equal("Memory games: Your overall score: 25", Activity.Alerts.Last());
+
+            ChooseMenu("PurchasePage");
+            Tap("ButtonPurchaseWithAds");
+
+            Assert.Equal("Get scores: Your overall score: 50", Activity.Alerts.Last());
+            Assert.Equal(50, Settings.Score);
+            Assert.Equal(new[] { "ca-app-pub-3940256099942544/5224354917", "ca-app-pub-3940256099942544/5224354917" }, MobileAds.ShownAdUnits);
+        }
+
+        [Fact]
+        public async Task BuyingScoresAddsThreeHundredEachTime()
+        {
+            Launch();
+            ChooseMenu("PurchasePage");
+
+            BillingClient.CompleteNextPurchaseFlow();
+            Tap("ButtonPurchase300");
+            await Until(() => Settings.Score == 300 && Activity.Alerts.Count == 1);
+            BillingClient.CompleteNextPurchaseFlow();
+            Tap("ButtonPurchase300");
+            await Until(() => Settings.Score == 600 && Activity.Alerts.Count == 2);
+
+            Assert.Equal("Get scores: Your overall score: 600", Activity.Alerts.Last());
+        }
+
+        [Fact]
+        public async Task CancelledPurchaseAddsNothingAndShowsNoAlert()
+        {
+            Launch();
+            ChooseMenu("PurchasePage");
+
+            Tap("ButtonPurchase300");
+            await Until(() => !DependencyService.Get<IBillingService>().IsBusy);
+            await Task.Delay(200);
+
+            Assert.Equal(0, Settings.Score);
+            Assert.Empty(Activity.Alerts);
+        }
+
+        [Fact]
+        public async Task SubscribingGivesTheFullEdition()
+        {
+            Launch();
+            ChooseMenu("SubscriptionPage");
+
+            BillingClient.CompleteNextPurchaseFlow();
+            Tap("ButtonSubscribeMonth");
+            await Until(() => !DependencyService.Get<AppSettings>().IsLite);
+
+            await Until(() => Screen is StartPage && !All<AdMobView>(Screen).Any());
+            Assert.DoesNotContain(ReadScreen(), line => line.EndsWith("0)]"));
+            Assert.Equal(new[] { "StartPage", "StatisticsPage", "RulesPage", "AboutPage" }, MenuIds().Select(item => item.Id));
+            ChooseMenu("StatisticsPage");
+            Assert.Empty(All<AdMobView>(Screen));
+        }
+
+        [Fact]
+        public async Task RestoreFindsAnActiveSubscriptionOrSaysThereIsNone()
+        {
+            Launch();
+            ChooseMenu("SubscriptionPage");
+
+            Tap("ButtonRestore");
+            await Until(() => Activity.Alerts.Count == 1);
+            Assert.Equal("Subscription: No active subscriptions", Activity.Alerts.Single());
+
+            BillingClient.AddActiveSubscription("subscription_month");
+            Tap("ButtonRestore");
+            await Until(() => !DependencyService.Get<AppSettings>().IsLite);
+            await Until(() => Screen is StartPage && !All<AdMobView>(Screen).Any());
+        }
+
+        [Fact]
+        public void StoreButtonsOpenTheAppAndProPages()
+        {
+            Launch();
+            ChooseMenu("AboutPage");
+            Tap("ButtonAddComment");
+            ChooseMenu("PurchasePage");
+            Tap("ButtonPurchase");
+
+            Assert.Equal(new[] { "market://details?id=com.trainmemory.games", "market://details?id=com.trainmemory.games.pro" },
+                Device.StartedActivities.Select(intent => intent.Data.ToString()));
+        }
+    }
+}
