@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Android.App;
+using Android.OS;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Application = Android.App.Application;
@@ -26,10 +27,15 @@ namespace AndroidHost
             var application = new Application(packageFolder);
             Application.Context = application;
 
-            var activity = (FormsAppCompatActivity)Activator.CreateInstance(FindActivity(packageFolder, application.MainActivityName));
-            activity.PerformCreate(null);
-            activity.PerformStart();
-            activity.PerformResume();
+            var activityType = FindActivity(packageFolder, application.MainActivityName);
+            FormsAppCompatActivity activity = null;
+            Looper.MainLooper.Send(_ =>
+            {
+                activity = (FormsAppCompatActivity)Activator.CreateInstance(activityType);
+                activity.PerformCreate(null);
+                activity.PerformStart();
+                activity.PerformResume();
+            }, null);
             return activity;
         }
 
@@ -38,10 +44,14 @@ namespace AndroidHost
         /// </summary>
         public static IList<string> ReadScreen(FormsAppCompatActivity activity)
         {
-            var page = activity.CurrentPage;
-            var lines = new List<string> { "== " + page.Title + " ==" };
-            lines.AddRange(page.ToolbarItems.Select(item => "[" + item.Text + "]"));
-            ReadTexts(page, lines);
+            var lines = new List<string>();
+            Looper.MainLooper.Send(_ =>
+            {
+                var page = activity.CurrentPage;
+                lines.Add("== " + page.Title + " ==");
+                lines.AddRange(page.ToolbarItems.Select(item => "[" + item.Text + "]"));
+                ReadTexts(page, lines);
+            }, null);
             return lines;
         }
 

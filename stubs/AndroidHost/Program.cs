@@ -1,3 +1,4 @@
+// Stand-in for the Android device's launcher: the program behind `dotnet run --project stubs/AndroidHost`.
 using System;
 using System.IO;
 

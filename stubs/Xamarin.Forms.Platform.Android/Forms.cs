@@ -25,13 +25,13 @@ namespace Xamarin.Forms
 
         private class AndroidPlatformServices : IPlatformServices
         {
-            public bool IsInvokeRequired => false;
+            public bool IsInvokeRequired => !Looper.MainLooper.IsCurrentThread;
             public string RuntimePlatform => Device.Android;
             public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
             public void BeginInvokeOnMainThread(Action action)
             {
-                action();
+                Looper.MainLooper.Post(_ => action(), null);
             }
 
             public Ticker CreateTicker()
@@ -99,11 +99,11 @@ namespace Xamarin.Forms
             public void StartTimer(TimeSpan interval, Func<bool> callback)
             {
                 Timer timer = null;
-                timer = new Timer(_ =>
+                timer = new Timer(_ => Looper.MainLooper.Post(state =>
                 {
                     if (!callback())
                         timer.Dispose();
-                }, null, interval, interval);
+                }, null), null, interval, interval);
             }
 
             public void QuitApplication()

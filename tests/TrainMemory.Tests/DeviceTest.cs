@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Android.BillingClient.Api;
 using Android.Gms.Ads;
+using Android.OS;
 using TrainMemory.Core.ViewModels;
 using TrainMemory.Core.Views;
 using Xamarin.Forms;
@@ -51,9 +52,36 @@ namespace TrainMemory.Tests
 
         public void Dispose()
         {
-            Close();
+            Looper.MainLooper.Send(_ => Close(), null);
             Directory.Delete(_dataFolder, true);
         }
+
+        /// <summary>
+        /// Runs the test on the device's main thread, where the app's code runs as on a phone.
+        /// </summary>
+        protected static Task OnMain(Func<Task> test)
+        {
+            var done = new TaskCompletionSource();
+            Looper.MainLooper.Post(async _ =>
+            {
+                try
+                {
+                    await test();
+                    done.SetResult();
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            }, null);
+            return done.Task;
+        }
+
+        protected static Task OnMain(Action test) => OnMain(() =>
+        {
+            test();
+            return Task.CompletedTask;
+        });
 
         protected void SetScore(int score)
         {

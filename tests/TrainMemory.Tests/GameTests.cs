@@ -24,7 +24,7 @@ namespace TrainMemory.Tests
         [InlineData("ButtonMemorizeColor", "Memorize colors", 45)]
         [InlineData("ButtonMemorizeMix", "Memorize mix", 120)]
         [InlineData("ButtonMemorizePartShape", "Memorize picture places", 45)]
-        public async Task GamePlayedThroughToTheFinishPage(string button, string title, int answers)
+        public Task GamePlayedThroughToTheFinishPage(string button, string title, int answers) => OnMain(async () =>
         {
             Launch();
             SetScore(500);
@@ -48,10 +48,10 @@ namespace TrainMemory.Tests
             Assert.Equal(answers, settings.AnswersCount);
             Assert.Equal(answers, settings.CorrectAnswers);
             Assert.Equal(500 + answers, settings.Score);
-        }
+        });
 
         [Fact]
-        public async Task StepShowsOptionsThenHidesThemAndAsks()
+        public Task StepShowsOptionsThenHidesThemAndAsks() => OnMain(async () =>
         {
             Launch();
             Tap("ButtonMemorizeNumber");
@@ -67,10 +67,10 @@ namespace TrainMemory.Tests
             Assert.Equal("app_icon_pause.png", Step.NavigationImageSource);
             Assert.All(Step.Options, o => Assert.Equal(WordState.Hide, o.State));
             Assert.Contains(Step.CorrectOption, Step.Options);
-        }
+        });
 
         [Fact]
-        public async Task WrongTapCostsAPointAndShowsTheAskedPlace()
+        public Task WrongTapCostsAPointAndShowsTheAskedPlace() => OnMain(async () =>
         {
             Launch();
             Tap("ButtonMemorizePicture");
@@ -90,10 +90,10 @@ namespace TrainMemory.Tests
             Assert.Equal(-1, settings.Score);
             Assert.Equal(1, settings.IncorrectAnswers);
             Assert.Equal(0, settings.CorrectAnswers);
-        }
+        });
 
         [Fact]
-        public async Task PauseStopsTheTimeAndLeavingThePagePauses()
+        public Task PauseStopsTheTimeAndLeavingThePagePauses() => OnMain(async () =>
         {
             Launch();
             Tap("ButtonMemorizeNumber");
@@ -101,20 +101,21 @@ namespace TrainMemory.Tests
             await Until(() => Step.Time == "00:01");
 
             await TapNavigation();
+            var time = Step.Time;
             Assert.Equal(StepState.Paused, Step.State);
             Assert.Equal("app_icon_start.png", Step.NavigationImageSource);
             await Task.Delay(1300);
-            Assert.Equal("00:01", Step.Time);
+            Assert.Equal(time, Step.Time);
 
             await TapNavigation();
             var step = Step;
             Assert.Equal(StepState.InProgress, step.State);
             ChooseMenu("StartPage");
             Assert.Equal(StepState.Paused, step.State);
-        }
+        });
 
         [Fact]
-        public async Task PairMismatchCostsAPointAndTheStepEndsWhenNoPairIsLeft()
+        public Task PairMismatchCostsAPointAndTheStepEndsWhenNoPairIsLeft() => OnMain(async () =>
         {
             Launch();
             SetScore(100);
@@ -137,10 +138,10 @@ namespace TrainMemory.Tests
             AnswerAll();
             Assert.Equal(StepState.Finished, Step.State);
             Assert.Equal("app_icon_next.png", Step.NavigationImageSource);
-        }
+        });
 
         [Fact]
-        public async Task ShapesAreDrawnInDarkOrange()
+        public Task ShapesAreDrawnInDarkOrange() => OnMain(async () =>
         {
             Launch();
             Tap("ButtonMemorizeShape");
@@ -156,10 +157,10 @@ namespace TrainMemory.Tests
             }
             await TapNavigation();
             Assert.Equal(StepState.InProgress, Step.State);
-        }
+        });
 
         [Fact]
-        public void CategoryOpensOnceTheScoreReachesIt()
+        public Task CategoryOpensOnceTheScoreReachesIt() => OnMain(() =>
         {
             Launch();
             SetScore(-10);
@@ -171,7 +172,7 @@ namespace TrainMemory.Tests
             words = new GuessOptionGameEngine(OptionGameType.Word, 30).InitGame().Options.Select(o => o.OptionText).ToList();
             Assert.Equal(21, words.Count);
             Assert.Contains("apple", words);
-        }
+        });
 
         private async Task TapNavigation()
         {

@@ -11,7 +11,7 @@ namespace TrainMemory.Tests
     public class MenuTests : DeviceTest
     {
         [Fact]
-        public async Task EveryMenuEntryOpensItsPage()
+        public Task EveryMenuEntryOpensItsPage() => OnMain(async () =>
         {
             Launch();
             Assert.Equal("Menu", MainPage.Flyout.Title);
@@ -28,10 +28,10 @@ namespace TrainMemory.Tests
                 ChooseMenu(id);
                 await Until(() => Screen.GetType() == type);
             }
-        }
+        });
 
         [Fact]
-        public void InterstitialShowsOnEveryThirdNavigationAndReviewPromptBetween()
+        public Task InterstitialShowsOnEveryThirdNavigationAndReviewPromptBetween() => OnMain(() =>
         {
             Launch();
             Activity.AlertAnswer = true;
@@ -48,10 +48,10 @@ namespace TrainMemory.Tests
             Assert.Equal("Memory Games: If you like the application please add a positive review", Activity.Alerts.Single());
             Assert.Equal("market://details?id=com.trainmemory.games", Device.StartedActivities.Single().Data.ToString());
             Assert.True(Settings.IsRated);
-        }
+        });
 
         [Fact]
-        public void ReviewPromptReturnsAfterLater()
+        public Task ReviewPromptReturnsAfterLater() => OnMain(() =>
         {
             Launch();
             foreach (var page in new[] { "StatisticsPage", "RulesPage", "AboutPage", "StatisticsPage", "RulesPage", "AboutPage" })
@@ -60,10 +60,10 @@ namespace TrainMemory.Tests
             Assert.Equal(2, Activity.Alerts.Count);
             Assert.Empty(Device.StartedActivities);
             Assert.False(Settings.IsRated);
-        }
+        });
 
         [Fact]
-        public void FullEditionShowsNoInterstitial()
+        public Task FullEditionShowsNoInterstitial() => OnMain(() =>
         {
             BillingClient.AddActiveSubscription("subscription_month");
             Launch();
@@ -71,6 +71,6 @@ namespace TrainMemory.Tests
                 ChooseMenu(page);
 
             Assert.Empty(MobileAds.ShownAdUnits);
-        }
+        });
     }
 }

@@ -13,7 +13,7 @@ namespace TrainMemory.Tests
     public class PurchaseTests : DeviceTest
     {
         [Fact]
-        public void RewardedAdsAddTwentyFiveScores()
+        public Task RewardedAdsAddTwentyFiveScores() => OnMain(() =>
         {
             Launch();
             Tap("ShowAdsImage");
@@ -25,10 +25,10 @@ namespace TrainMemory.Tests
             Assert.Equal("Get scores: Your overall score: 50", Activity.Alerts.Last());
             Assert.Equal(50, Settings.Score);
             Assert.Equal(new[] { "ca-app-pub-3940256099942544/5224354917", "ca-app-pub-3940256099942544/5224354917" }, MobileAds.ShownAdUnits);
-        }
+        });
 
         [Fact]
-        public async Task BuyingScoresAddsThreeHundredEachTime()
+        public Task BuyingScoresAddsThreeHundredEachTime() => OnMain(async () =>
         {
             Launch();
             ChooseMenu("PurchasePage");
@@ -41,10 +41,10 @@ namespace TrainMemory.Tests
             await Until(() => Settings.Score == 600 && Activity.Alerts.Count == 2);
 
             Assert.Equal("Get scores: Your overall score: 600", Activity.Alerts.Last());
-        }
+        });
 
         [Fact]
-        public async Task CancelledPurchaseAddsNothingAndShowsNoAlert()
+        public Task CancelledPurchaseAddsNothingAndShowsNoAlert() => OnMain(async () =>
         {
             Launch();
             ChooseMenu("PurchasePage");
@@ -55,10 +55,10 @@ namespace TrainMemory.Tests
 
             Assert.Equal(0, Settings.Score);
             Assert.Empty(Activity.Alerts);
-        }
+        });
 
         [Fact]
-        public async Task SubscribingGivesTheFullEdition()
+        public Task SubscribingGivesTheFullEdition() => OnMain(async () =>
         {
             Launch();
             ChooseMenu("SubscriptionPage");
@@ -72,10 +72,10 @@ namespace TrainMemory.Tests
             Assert.Equal(new[] { "StartPage", "StatisticsPage", "RulesPage", "AboutPage" }, MenuIds().Select(item => item.Id));
             ChooseMenu("StatisticsPage");
             Assert.Empty(All<AdMobView>(Screen));
-        }
+        });
 
         [Fact]
-        public async Task RestoreFindsAnActiveSubscriptionOrSaysThereIsNone()
+        public Task RestoreFindsAnActiveSubscriptionOrSaysThereIsNone() => OnMain(async () =>
         {
             Launch();
             ChooseMenu("SubscriptionPage");
@@ -88,10 +88,10 @@ namespace TrainMemory.Tests
             Tap("ButtonRestore");
             await Until(() => !DependencyService.Get<AppSettings>().IsLite);
             await Until(() => Screen is StartPage && !All<AdMobView>(Screen).Any());
-        }
+        });
 
         [Fact]
-        public void StoreButtonsOpenTheAppAndProPages()
+        public Task StoreButtonsOpenTheAppAndProPages() => OnMain(() =>
         {
             Launch();
             ChooseMenu("AboutPage");
@@ -101,6 +101,6 @@ namespace TrainMemory.Tests
 
             Assert.Equal(new[] { "market://details?id=com.trainmemory.games", "market://details?id=com.trainmemory.games.pro" },
                 Device.StartedActivities.Select(intent => intent.Data.ToString()));
-        }
+        });
     }
 }

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using TrainMemory.Core.ViewModels;
 using TrainMemory.Core.Views;
 using Xunit;
@@ -9,7 +10,7 @@ namespace TrainMemory.Tests
     public class SettingsTests : DeviceTest
     {
         [Fact]
-        public void StatisticsShowWhatWasSavedAndClearZeroesIt()
+        public Task StatisticsShowWhatWasSavedAndClearZeroesIt() => OnMain(() =>
         {
             Launch();
             var settings = Settings;
@@ -34,10 +35,10 @@ namespace TrainMemory.Tests
 
             Tap("ButtonOk");
             Assert.IsType<StartPage>(Screen);
-        }
+        });
 
         [Fact]
-        public void RussianDeviceGetsRussianTextsAndWordsAndKeepsThem()
+        public Task RussianDeviceGetsRussianTextsAndWordsAndKeepsThem() => OnMain(() =>
         {
             Launch("ru-RU");
             Assert.Equal("RU", Settings.Lang.Full);
@@ -57,10 +58,10 @@ namespace TrainMemory.Tests
             Restart("en-US");
             Assert.Equal("RU", Settings.Lang.Full);
             Assert.Equal("Игры на память", Screen.Title);
-        }
+        });
 
         [Fact]
-        public void UnsupportedDeviceLanguageGetsEnglish()
+        public Task UnsupportedDeviceLanguageGetsEnglish() => OnMain(() =>
         {
             Launch("de-DE");
 
@@ -68,6 +69,8 @@ namespace TrainMemory.Tests
             Assert.Equal("Memory games", Screen.Title);
             ChooseMenu("RulesPage");
             Assert.Contains("1. Memorize pictures", ReadScreen());
-        }
+            Tap("ButtonOk");
+            Assert.IsType<StartPage>(Screen);
+        });
     }
 }

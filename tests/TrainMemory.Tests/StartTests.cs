@@ -12,7 +12,7 @@ namespace TrainMemory.Tests
     public class StartTests : DeviceTest
     {
         [Fact]
-        public void LauncherShowsStartPageWithScoreAndLockedGames()
+        public Task LauncherShowsStartPageWithScoreAndLockedGames() => OnMain(() =>
         {
             Launch();
 
@@ -25,10 +25,10 @@ namespace TrainMemory.Tests
             }, ReadScreen());
             Assert.IsType<FlyoutPage>(MainPage, exactMatch: false);
             Assert.Single(All<AdMobView>(Screen));
-        }
+        });
 
         [Fact]
-        public async Task LockedGameOpensPurchasePageAndOpenGameStarts()
+        public Task LockedGameOpensPurchasePageAndOpenGameStarts() => OnMain(async () =>
         {
             Launch();
             SetScore(99);
@@ -39,10 +39,10 @@ namespace TrainMemory.Tests
             ChooseMenu("StartPage");
             Tap("ButtonMemorizeWord");
             await Until(() => Screen is GuessWordGamePage);
-        }
+        });
 
         [Fact]
-        public async Task ToolbarSharesTheStoreLinkAndOpensStatisticsAndCart()
+        public Task ToolbarSharesTheStoreLinkAndOpensStatisticsAndCart() => OnMain(async () =>
         {
             Launch();
 
@@ -56,10 +56,10 @@ namespace TrainMemory.Tests
             ChooseMenu("StartPage");
             Tap("CartImage");
             await Until(() => Screen is PurchasePage);
-        }
+        });
 
         [Fact]
-        public void AppProviderReadsTheManifest()
+        public Task AppProviderReadsTheManifest() => OnMain(() =>
         {
             Launch();
             var provider = DependencyService.Get<IAppProvider>();
@@ -71,10 +71,10 @@ namespace TrainMemory.Tests
             Assert.Equal("ca-app-pub-3940256099942544/5224354917", provider.GetRewardedAdUnitId());
             Assert.Equal("scores_300", provider.GetPurchaseProductId());
             Assert.Equal("subscription_month", provider.GetSubscriptionProductId());
-        }
+        });
 
         [Fact]
-        public void ProgressIsKeptBetweenStarts()
+        public Task ProgressIsKeptBetweenStarts() => OnMain(() =>
         {
             Launch();
             Tap("ShowAdsImage");
@@ -84,10 +84,10 @@ namespace TrainMemory.Tests
 
             Assert.Contains("25", ReadScreen());
             Assert.Equal(25, Settings.Score);
-        }
+        });
 
         [Fact]
-        public void ActiveSubscriptionAtStartGivesFullEdition()
+        public Task ActiveSubscriptionAtStartGivesFullEdition() => OnMain(() =>
         {
             BillingClient.AddActiveSubscription("subscription_month");
             Launch();
@@ -96,6 +96,6 @@ namespace TrainMemory.Tests
             Assert.Empty(All<AdMobView>(Screen));
             Assert.DoesNotContain(ReadScreen(), line => line.EndsWith("0)]"));
             Assert.Equal(new[] { "StartPage", "StatisticsPage", "RulesPage", "AboutPage" }, MenuIds().Select(item => item.Id));
-        }
+        });
     }
 }
