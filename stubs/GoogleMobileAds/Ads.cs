@@ -1,5 +1,5 @@
-// Stand-in for the Google Mobile Ads SDK: an ad loads at once, showing one prints its unit, and a
-// rewarded ad is watched to its end and earns its reward.
+// Stand-in for the Google Mobile Ads SDK: an ad loads at once, a banner or a shown ad prints its
+// unit, and a rewarded ad is watched to its end and earns its reward.
 using System;
 using System.Collections.Generic;
 using Android.App;
@@ -13,6 +13,11 @@ namespace Android.Gms.Ads
         /// The units of the full-screen ads shown, in order.
         /// </summary>
         public static IList<string> ShownAdUnits { get; } = new List<string>();
+
+        /// <summary>
+        /// The units of the banners loaded, in order.
+        /// </summary>
+        public static IList<string> LoadedBannerUnits { get; } = new List<string>();
 
         public static void Initialize(Context context)
         {
@@ -53,6 +58,8 @@ namespace Android.Gms.Ads
 
         public void LoadAd(AdRequest request)
         {
+            Console.WriteLine("Banner loaded: " + AdUnitId);
+            MobileAds.LoadedBannerUnits.Add(AdUnitId);
         }
     }
 

@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms' Android platform: the activity that shows a Forms application.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using Android.App;
 using Xamarin.Forms.Internals;
 using Application = Xamarin.Forms.Application;
@@ -9,11 +10,13 @@ namespace Xamarin.Forms.Platform.Android
 {
     /// <summary>
     /// Shows the application's page as a phone does: the page on screen is platform-enabled and
-    /// gets OnAppearing, the page it replaces OnDisappearing; the app gets OnStart, OnSleep and
-    /// OnResume with the activity's lifecycle; alerts are printed and answered.
+    /// gets OnAppearing, the page it replaces OnDisappearing; each of its views with a registered
+    /// renderer gets one; the app gets OnStart, OnSleep and OnResume with the activity's lifecycle;
+    /// alerts are printed and answered.
     /// </summary>
     public class FormsAppCompatActivity : Activity
     {
+        private readonly ConditionalWeakTable<VisualElement, IVisualElementRenderer> _renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
         private Application _application;
         private bool _isStarted;
         private bool _isPaused;
@@ -87,6 +90,24 @@ namespace Xamarin.Forms.Platform.Android
             CurrentPage = page;
             oldPage?.SendDisappearing();
             page?.SendAppearing();
+            // After OnAppearing, where some pages set the BindingContext that their views bind.
+            if (page != null && page == CurrentPage)
+                CreateRenderers(page);
+        }
+
+        private void CreateRenderers(Element element)
+        {
+            if (element is VisualElement view && !_renderers.TryGetValue(view, out _))
+            {
+                var renderer = Registrar.Registered.GetHandlerForObject<IVisualElementRenderer>(view, this);
+                if (renderer != null)
+                {
+                    _renderers.Add(view, renderer);
+                    renderer.SetElement(view);
+                }
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                CreateRenderers(child);
         }
 
         private static Page VisiblePage(Page page)

@@ -1,7 +1,8 @@
-// Stand-in for Xamarin.Forms' Android platform: the base of custom view renderers. The stand-in
-// platform draws no views, so it never creates one; on a phone the platform does.
+// Stand-in for Xamarin.Forms' Android platform: the base of custom view renderers, which the
+// stand-in activity creates for the views it shows.
 using System;
 using Android.Content;
+using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -17,7 +18,12 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public abstract class ViewRenderer<TView, TNativeView> : global::Android.Views.View
+    public interface IVisualElementRenderer : IRegisterable
+    {
+        void SetElement(VisualElement element);
+    }
+
+    public abstract class ViewRenderer<TView, TNativeView> : global::Android.Views.View, IVisualElementRenderer
         where TView : View where TNativeView : global::Android.Views.View
     {
         protected ViewRenderer(Context context) : base(context)
@@ -32,6 +38,11 @@ namespace Xamarin.Forms.Platform.Android
             var oldElement = Element;
             Element = element;
             OnElementChanged(new ElementChangedEventArgs<TView>(oldElement, element));
+        }
+
+        void IVisualElementRenderer.SetElement(VisualElement element)
+        {
+            SetElement((TView)element);
         }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TView> e)

@@ -29,6 +29,7 @@ namespace TrainMemory.Tests
         {
             BillingClient.ResetStore();
             MobileAds.ShownAdUnits.Clear();
+            MobileAds.LoadedBannerUnits.Clear();
             Xamarin.Essentials.Share.Requests.Clear();
         }
 

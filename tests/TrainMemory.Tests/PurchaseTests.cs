@@ -20,6 +20,7 @@ namespace TrainMemory.Tests
             Assert.Equal("Memory games: Your overall score: 25", Activity.Alerts.Last());
 
             ChooseMenu("PurchasePage");
+            Assert.Equal(new[] { "ca-app-pub-3940256099942544/6300978111", "ca-app-pub-3940256099942544/6300978111" }, MobileAds.LoadedBannerUnits);
             Tap("ButtonPurchaseWithAds");
 
             Assert.Equal("Get scores: Your overall score: 50", Activity.Alerts.Last());
@@ -72,6 +73,7 @@ namespace TrainMemory.Tests
             Assert.Equal(new[] { "StartPage", "StatisticsPage", "RulesPage", "AboutPage" }, MenuIds().Select(item => item.Id));
             ChooseMenu("StatisticsPage");
             Assert.Empty(All<AdMobView>(Screen));
+            Assert.Equal(2, MobileAds.LoadedBannerUnits.Count);
         });
 
         [Fact]
