@@ -108,7 +108,7 @@ namespace Android.BillingClient.Api
         public Task<ConsumeResult> ConsumeAsync(ConsumeParams consumeParams)
         {
             _purchases.RemoveAll(p => p.PurchaseToken == consumeParams.PurchaseToken && p.ProductType == ProductType.Inapp);
-            return Task.FromResult(new ConsumeResult { BillingResult = Ok(), PurchaseToken = consumeParams.PurchaseToken });
+            return Task.FromResult(new ConsumeResult());
         }
 
         public Task<BillingResult> AcknowledgePurchaseAsync(AcknowledgePurchaseParams acknowledgeParams)

@@ -45,9 +45,7 @@ namespace Android.BillingClient.Api
 
     public enum PurchaseState
     {
-        UnspecifiedState = 0,
-        Purchased = 1,
-        Pending = 2
+        Purchased = 1
     }
 
     public class Purchase : Java.Lang.Object
@@ -91,8 +89,6 @@ namespace Android.BillingClient.Api
 
     public class ConsumeResult : Java.Lang.Object
     {
-        public BillingResult BillingResult { get; set; }
-        public string PurchaseToken { get; set; }
     }
 
     public interface IPurchasesUpdatedListener

@@ -65,8 +65,6 @@ namespace Android.Gms.Ads
 
     public interface IRewardItem
     {
-        int Amount { get; }
-        string Type { get; }
     }
 
     public interface IOnUserEarnedRewardListener
@@ -136,8 +134,6 @@ namespace Android.Gms.Ads.Rewarded
 
         private class RewardItem : IRewardItem
         {
-            public int Amount => 1;
-            public string Type => "reward";
         }
     }
 }

@@ -19,7 +19,6 @@ namespace Android.OS
 {
     public enum BuildVersionCodes
     {
-        Tiramisu = 33,
         UpsideDownCake = 34
     }
 

@@ -20,19 +20,15 @@ namespace Xamarin.Essentials
 
     public enum NetworkAccess
     {
-        Unknown = 0,
-        None = 1,
-        Local = 2,
-        ConstrainedInternet = 3,
         Internet = 4
     }
 
     public static class Connectivity
     {
         /// <summary>
-        /// The stand-in device is online unless a test takes it off.
+        /// The stand-in device is always online.
         /// </summary>
-        public static NetworkAccess NetworkAccess { get; set; } = NetworkAccess.Internet;
+        public static NetworkAccess NetworkAccess => NetworkAccess.Internet;
     }
 
     public abstract class ShareRequestBase
@@ -42,7 +38,6 @@ namespace Xamarin.Essentials
 
     public class ShareTextRequest : ShareRequestBase
     {
-        public string Subject { get; set; }
         public string Text { get; set; }
         public string Uri { get; set; }
     }

@@ -54,26 +54,12 @@ namespace Xamarin.Forms
                 return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
             }
 
+            /// <summary>
+            /// Nothing is drawn, so every named size is the default one.
+            /// </summary>
             public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
             {
-                switch (size)
-                {
-                    case NamedSize.Micro:
-                        return 10;
-                    case NamedSize.Small:
-                    case NamedSize.Caption:
-                        return 12;
-                    case NamedSize.Medium:
-                    case NamedSize.Body:
-                        return 16;
-                    case NamedSize.Large:
-                    case NamedSize.Subtitle:
-                        return 20;
-                    case NamedSize.Title:
-                        return 24;
-                    default:
-                        return 14;
-                }
+                return 14;
             }
 
             public Color GetNamedColor(string name)

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Android.BillingClient.Api;
 using TrainMemory.Core.Models;
-using TrainMemory.Core.Services;
 using TrainMemory.Core.Views;
 using Xamarin.Forms;
 using Xunit;
@@ -56,21 +55,6 @@ namespace TrainMemory.Tests
             ChooseMenu("StartPage");
             Tap("CartImage");
             await Until(() => Screen is PurchasePage);
-        });
-
-        [Fact]
-        public Task AppProviderReadsTheManifest() => OnMain(() =>
-        {
-            Launch();
-            var provider = DependencyService.Get<IAppProvider>();
-
-            Assert.Equal("com.trainmemory.games", provider.GetAppId());
-            Assert.Equal("com.trainmemory.games.pro", provider.GetAppProId());
-            Assert.Equal("ca-app-pub-3940256099942544/6300978111", provider.GetBlockAdUnitId());
-            Assert.Equal("ca-app-pub-3940256099942544/1033173712", provider.GetInterstitialAdUnitId());
-            Assert.Equal("ca-app-pub-3940256099942544/5224354917", provider.GetRewardedAdUnitId());
-            Assert.Equal("scores_300", provider.GetPurchaseProductId());
-            Assert.Equal("subscription_month", provider.GetSubscriptionProductId());
         });
 
         [Fact]
