@@ -60,7 +60,7 @@ namespace TrainMemory.Core.Game
             // A 40x40 bitmap; shapes are drawn into the 1..39 rectangle, leaving a one-pixel
             // margin.
             var bitmap = new SKBitmap(40, 40, false);
-            var shapeColor = new SKPaint { Style = SKPaintStyle.Fill, Color = Color.DarkOrange.ToSKColor() };
+            using var shapeColor = new SKPaint { Style = SKPaintStyle.Fill, Color = Color.DarkOrange.ToSKColor() };
             using (var canvas = new SKCanvas(bitmap))
             {
                 // Clear with no color makes the background transparent.
@@ -151,7 +151,7 @@ namespace TrainMemory.Core.Game
 
             // Center uses the width radius for both axes: (1-5+24, 1-4+24) = (20, 21).
             var center = new SKPoint(rect.Left + radius, rect.Top + radius);
-            var path = new SKPath();
+            using var path = new SKPath();
 
             path.MoveTo(rect.Left + radius, rect.Top);
 
@@ -170,7 +170,7 @@ namespace TrainMemory.Core.Game
         private void DrawRhombus(Shape shape, SKCanvas canvas)
         {
             var halfW = shape.Rect.Width / 2;
-            var path = new SKPath();
+            using var path = new SKPath();
             path.MoveTo(shape.Rect.Left + halfW, shape.Rect.Top);
             path.LineTo(shape.Rect.Left + shape.Rect.Width, shape.Rect.Top + halfW);
             path.LineTo(shape.Rect.Left + halfW, shape.Rect.Top + shape.Rect.Height);
@@ -185,7 +185,7 @@ namespace TrainMemory.Core.Game
             var halfW = shape.Rect.Width / 2;
             // With width 38, halfW 19 and delta 4.75, so the arms are 9.5 thick.
             var delta = halfW / 4f;
-            var path = new SKPath();
+            using var path = new SKPath();
             path.MoveTo(shape.Rect.Left + halfW - delta, shape.Rect.Top);
             path.LineTo(shape.Rect.Left + halfW + delta, shape.Rect.Top);
             path.LineTo(shape.Rect.Left + halfW + delta, shape.Rect.Top + halfW - delta);
@@ -207,7 +207,7 @@ namespace TrainMemory.Core.Game
         private void DrawTriangle(Shape shape, SKCanvas canvas)
         {
             var halfW = shape.Rect.Width / 2;
-            var path = new SKPath();
+            using var path = new SKPath();
             path.MoveTo(shape.Rect.Left + halfW, shape.Rect.Top);
             path.LineTo(shape.Rect.Left + shape.Rect.Width, shape.Rect.Top + shape.Rect.Height);
             path.LineTo(shape.Rect.Left, shape.Rect.Top + shape.Rect.Height);
@@ -221,7 +221,7 @@ namespace TrainMemory.Core.Game
             var halfW = shape.Rect.Width / 2;
             // delta about 6.33 indents top-left and bottom-right corners to slant the sides.
             var delta = halfW / 3f;
-            var path = new SKPath();
+            using var path = new SKPath();
             path.MoveTo(shape.Rect.Left + delta, shape.Rect.Top + delta);
             path.LineTo(shape.Rect.Left + shape.Rect.Width, shape.Rect.Top + delta);
             path.LineTo(shape.Rect.Left + shape.Rect.Width - delta, shape.Rect.Top + shape.Rect.Height - delta);
@@ -236,7 +236,7 @@ namespace TrainMemory.Core.Game
             var halfW = shape.Rect.Width / 2;
             // delta 4.75 places the side vertices at 1 + 14.25 and insets the base corners.
             var delta = halfW / 4;
-            var path = new SKPath();
+            using var path = new SKPath();
             path.MoveTo(shape.Rect.Left + halfW, shape.Rect.Top);
             path.LineTo(shape.Rect.Left + shape.Rect.Width, shape.Rect.Top + halfW - delta);
             path.LineTo(shape.Rect.Left + shape.Rect.Width - delta, shape.Rect.Top + shape.Rect.Height);
@@ -251,7 +251,7 @@ namespace TrainMemory.Core.Game
             var halfW = shape.Rect.Width / 2;
             // Shaft runs at halfW ± delta; the head starts at x = 1 + 19 + 4.75.
             var delta = halfW / 4;
-            var path = new SKPath();
+            using var path = new SKPath();
             path.MoveTo(shape.Rect.Left + halfW + delta, shape.Rect.Top + delta);
             path.LineTo(shape.Rect.Left + shape.Rect.Width, shape.Rect.Top + halfW);
             path.LineTo(shape.Rect.Left + halfW + delta, shape.Rect.Top + shape.Rect.Height - delta);
@@ -267,7 +267,7 @@ namespace TrainMemory.Core.Game
         private void DrawSemicircle(Shape shape, SKCanvas canvas)
         {
             var halfW = shape.Rect.Width / 2;
-            var path = new SKPath();
+            using var path = new SKPath();
             // Sweeps 180 degrees from the right edge clockwise, giving the lower half of the
             // circle; Close draws the flat top.
             path.ArcTo(shape.Rect, 0, 180, true);
@@ -280,7 +280,7 @@ namespace TrainMemory.Core.Game
             var halfW = shape.Rect.Width / 2;
             // delta about 6.33 trims top and bottom, giving a 38x25 rectangle.
             var delta = halfW / 3;
-            var path = new SKPath();
+            using var path = new SKPath();
             path.MoveTo(shape.Rect.Left, shape.Rect.Top + delta);
             path.LineTo(shape.Rect.Left + shape.Rect.Width, shape.Rect.Top + delta);
             path.LineTo(shape.Rect.Left + shape.Rect.Width, shape.Rect.Top + shape.Rect.Height - delta);
