@@ -159,9 +159,9 @@ namespace TrainMemory.Core.Game
             {
                 // Steps of 144 degrees join every second vertex of a pentagon, drawing a
                 // five-point star.
-                var angel = i * 4 * Math.PI / 5;
-                path.LineTo(center + new SKPoint(radius * (float)Math.Sin(angel),
-                    -radius * (float)Math.Cos(angel)));
+                var angle = i * 4 * Math.PI / 5;
+                path.LineTo(center + new SKPoint(radius * (float)Math.Sin(angle),
+                    -radius * (float)Math.Cos(angle)));
             }
             path.Close();
             canvas.DrawPath(path, shape.PaintFill);

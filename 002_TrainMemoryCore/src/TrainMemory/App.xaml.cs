@@ -20,12 +20,12 @@ namespace TrainMemory
 			// Loads the App.xaml colours and styles first, so the MainPage created below picks
 			// them up.
 			InitializeComponent();
-			//Bootstrap dams
+			//Bootstrap
 			new Bootstrapper().RegisterTypes().InitLanguage();
 			//Init ad
-			string strIntersistialAdUnitsId = DependencyService.Get<IAppProvider>().GetInterstitialAdUnitId();
+			string strInterstitialAdUnitsId = DependencyService.Get<IAppProvider>().GetInterstitialAdUnitId();
             string strRewardedAdUnitsId = DependencyService.Get<IAppProvider>().GetRewardedAdUnitId();
-            DependencyService.Get<IAdInterstitial>().InitAd(strIntersistialAdUnitsId);
+            DependencyService.Get<IAdInterstitial>().InitAd(strInterstitialAdUnitsId);
             DependencyService.Get<IAdRewarded>().InitAd(strRewardedAdUnitsId);
 
 			MainPage = new MainPage();

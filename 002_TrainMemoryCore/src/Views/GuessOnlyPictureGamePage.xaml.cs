@@ -25,8 +25,8 @@ namespace TrainMemory.Core.Views
             RemoveAd();
 
             _gameEngine = new GuessOptionGameEngine(type, 9, 5);
-            var engine = _gameEngine.InitGame();
-            BindingContext = engine;
+            var step = _gameEngine.InitGame();
+            BindingContext = step;
             HandleIosDisappearing();
         }
 
@@ -116,9 +116,9 @@ namespace TrainMemory.Core.Views
 
         private void Localize(OptionGameType type)
         {
-            var locator = DependencyService.Get<ILocalizer>();
-            Title = locator.GetString("GuessPictureGamePage.PartShapeTitle");
-            LabelScoreDescription.Text = locator.GetString("GuessPictureGamePage.LabelScoreDescription");
+            var localizer = DependencyService.Get<ILocalizer>();
+            Title = localizer.GetString("GuessPictureGamePage.PartShapeTitle");
+            LabelScoreDescription.Text = localizer.GetString("GuessPictureGamePage.LabelScoreDescription");
         }
 
         private void RemoveAd()

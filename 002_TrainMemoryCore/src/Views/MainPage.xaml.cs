@@ -98,7 +98,7 @@ namespace TrainMemory.Core.Views
             // Show ads
             try
             {
-                // if add review dyalog buttn pressed
+                // if add review dialog button pressed
                 await ShowAddReview(newPage.RootPage);
                 
                 // Show fullscreen ads

@@ -81,16 +81,16 @@ namespace TrainMemory.Core.Views
 
             // Only buttons listed in _buttonsScore may be passed here, since the indexer throws
             // for any other key.
-            var diabledStyle = (Style)Application.Current.Resources["DisabledButton"];
+            var disabledStyle = (Style)Application.Current.Resources["DisabledButton"];
             var userSettings = new UserSettingsViewModel();
 
             // A button is unlocked once Score reaches its cost. With a score of 100, Word (50) and
             // Pairs (100) are open, and Decimal shows as "... (200)".
-            button.Style = (userSettings.Score >= _buttonsScore[button]) ? null : diabledStyle;
+            button.Style = (userSettings.Score >= _buttonsScore[button]) ? null : disabledStyle;
             button.Text = (userSettings.Score >= _buttonsScore[button]) ? button.Text : button.Text + $" ({_buttonsScore[button]})";
         }
 
-        async Task<bool> DiabledButtonCliked(Button button)
+        async Task<bool> DisabledButtonClicked(Button button)
         {
             if (!DependencyService.Get<AppSettings>().IsLite)
                 return false;
@@ -112,7 +112,7 @@ namespace TrainMemory.Core.Views
         {
             var button = sender as Button;
 
-            if (await DiabledButtonCliked(button))
+            if (await DisabledButtonClicked(button))
                 return;
 
             ContentPage page = null;
