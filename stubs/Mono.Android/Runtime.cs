@@ -19,6 +19,7 @@ namespace Android.OS
 {
     public enum BuildVersionCodes
     {
+        Tiramisu = 33,
         UpsideDownCake = 34
     }
 

@@ -30,7 +30,7 @@ namespace TrainMemory.Droid.Services
             // On API 33 and later the int-flag overload is deprecated, so the flags are wrapped
             // with ApplicationInfoFlags.Of; both paths request MetaData so the manifest keys are
             // readable.
-            if ((int)Build.VERSION.SdkInt < 33)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Tiramisu)
                 return Application.Context.PackageManager.GetApplicationInfo(Application.Context.PackageName, PackageInfoFlags.MetaData)!;
             else
                 return Application.Context.PackageManager.GetApplicationInfo(Application.Context.PackageName, PackageManager.ApplicationInfoFlags.Of((long)PackageInfoFlags.MetaData))!;

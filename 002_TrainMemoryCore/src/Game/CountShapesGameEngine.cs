@@ -266,7 +266,6 @@ namespace TrainMemory.Core.Game
 
         private void DrawSemicircle(Shape shape, SKCanvas canvas)
         {
-            var halfW = shape.Rect.Width / 2;
             using var path = new SKPath();
             // Sweeps 180 degrees from the right edge clockwise, giving the lower half of the
             // circle; Close draws the flat top.

@@ -140,7 +140,7 @@ namespace TrainMemory.Core.Views
             else if (type == OptionGameType.Mix)
                 Title = localizer.GetString("GuessWordGamePage.MixTitle");
 
-            LabelScoreDescription.Text = localizer.GetString($"GuessWordGamePage.LabelScoreDescription");
+            LabelScoreDescription.Text = localizer.GetString("GuessWordGamePage.LabelScoreDescription");
         }
         private void RemoveAd()
         {
